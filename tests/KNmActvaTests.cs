@@ -70,6 +70,7 @@ public class KNmActvaTests
         Assert.Null(client.AS_RowRequest("Cargos", "otra", 0, ref owner));
         Assert.Equal("Cargos,x,y", client.AS_DataRequest("Cargos", new object[] { "x", "y" }));
         client.AS_GetRecords("Cargos", -1, out recs, 0, null, ref prms, ref owner);
+        Assert.Equal("", prms);
         Assert.Equal("a,b", client.AS_GetParams("Cargos", ref owner));
     }
 
@@ -127,7 +128,6 @@ public class KNmActvaTests
         object owner = null, prms = DBNull.Value, dataOut; string error;
         int recs;
         client.AS_GetRecords("Vacio", -1, out recs, 0, null, ref prms, ref owner);
-        Assert.Equal("", prms);
         Assert.Equal("", client.AS_GetParams("Vacio", ref owner));
         Assert.Equal("Vacio,", client.AS_DataRequest("Vacio", DBNull.Value));
         Assert.Equal(1, client.Generic(DBNull.Value, out dataOut));
