@@ -22,7 +22,7 @@ namespace KNmActvaBD
         int GenerarRMT(object pDataIN);
         void AsignaEmpresa(object pDataIN);
         /// <summary>
-        /// Retried once after a reconnect, which can run the statement twice on the server.
+        /// Retried once after a reconnect when the channel breaks; a timeout is not retried.
         /// </summary>
         int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError);
         int Procesar(object pDataIn, out object pDataOut, out string pStError);

@@ -41,9 +41,9 @@ namespace KNmActvaBD
         #region IAppServer Members
 
         /// <summary>
-        /// Forwards a delta to the service. On a dropped channel or timeout it reconnects, logs in
-        /// again and retries once. A failure in the retry escapes the catch block as a raw WCF
-        /// exception, not a COMException.
+        /// Forwards a delta to the service. On a dropped channel it reconnects, logs in again and
+        /// retries once. A failure in the retry escapes the catch block as a raw WCF exception, not
+        /// a COMException. A timeout is not retried, as the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -71,10 +71,7 @@ namespace KNmActvaBD
             }
             catch (TimeoutException e)
             {
-                InicializaServer();
-                object algo;
-                algo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return algo == null ? DBNull.Value : algo;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -510,8 +507,8 @@ namespace KNmActvaBD
         }
 
         /// <summary>
-        /// Retried once after a reconnect. If the statement already ran on the server before the
-        /// channel broke, the retry can run it a second time.
+        /// Retried once after a reconnect when the channel breaks. A timeout is not retried, as the
+        /// statement may already have run on the server.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -542,13 +539,7 @@ namespace KNmActvaBD
             }
             catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] prms = (object[])pDataIN;
-                object[] prmsOUT;
-                int resultado;
-                resultado = com.EjecutarSQL(prms, out prmsOUT, out pStError);
-                pDataOUT = prmsOUT;
-                return resultado;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -661,14 +652,16 @@ namespace KNmActvaBD
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
-        /// Stores the endpoint values for later reconnects and replaces com. The previous channel
-        /// is never closed here.
+        /// Stores the endpoint values for later reconnects and replaces com, aborting the previous
+        /// channel.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<IKNmActvaWCF> miServiceWrapper = new ServiceWrapper<IKNmActvaWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = miServiceWrapper.Channel;
         }
 

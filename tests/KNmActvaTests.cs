@@ -144,11 +144,6 @@ public class KNmActvaTests
         KNmActva client = Connect(port);
         object dataOut, owner = null, prms = DBNull.Value; string error;
         int recs;
-        client.EjecutarSQL(new object[] { "DELETE reconexion" }, out dataOut, out error);
-        host.Close();
-        host = KNmActvaWCF.Service.Host(port);
-        Assert.Equal(1, client.EjecutarSQL(new object[] { "DELETE reconexion" }, out dataOut, out error));
-        Assert.Equal(new object[] { "DELETE reconexion", 2 }, dataOut);
         host.Close();
         host = KNmActvaWCF.Service.Host(port);
         Assert.Equal(0, client.Progreso(new object[] { "P9" }, out dataOut, out error));
@@ -163,9 +158,13 @@ public class KNmActvaTests
     {
         int port = FreePort();
         ServiceHost host = KNmActvaWCF.Service.Host(port);
-        KNmActva generic = Connect(port), login = Connect(port), procesar = Connect(port);
-        object dataOut; string error;
+        KNmActva generic = Connect(port), login = Connect(port), procesar = Connect(port), apply = Connect(port), sql = Connect(port);
+        object dataOut, owner = null; string error;
+        int errors;
         host.Close();
+        // A timed-out update or statement may already have run on the server, so it is not resent.
+        Assert.EndsWith(Expired, Assert.Throws<COMException>(() => apply.AS_ApplyUpdates("Nomina", "fila", 0, out errors, ref owner)).Message);
+        Assert.EndsWith(Expired, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "DELETE caida" }, out dataOut, out error)).Message);
         Assert.EndsWith(Expired, Assert.Throws<COMException>(() => generic.Generic(new object[0], out dataOut)).Message);
         Assert.Equal(0, login.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
         Assert.Equal(0, dataOut);
