@@ -49,11 +49,9 @@ namespace KNmActvaBD
         {
             try
             {
-                object algo;
-                algo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull.Value so the COM caller receives a variant it can
                 // test rather than an empty reference.
-                return algo == null ? DBNull.Value : algo;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (FaultException e)
             {
@@ -65,9 +63,7 @@ namespace KNmActvaBD
                 // The session is lost once the channel drops, so the channel must be rebuilt and
                 // the login replayed before the retry.
                 InicializaServer();
-                object algo;
-                algo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return algo == null ? DBNull.Value : algo;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (TimeoutException e)
             {
@@ -459,9 +455,7 @@ namespace KNmActvaBD
             try
             {
                 object[] prms = (object[])pDataIN;
-                int resultado;
-                resultado = com.GenerarRMT(prms);
-                return resultado;
+                return com.GenerarRMT(prms);
             }
             catch (FaultException e)
             {
