@@ -101,8 +101,7 @@ namespace KNmActvaBD
 
             try
             {
-                object resultado;
-                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
+                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
                 // Params is cleared after each call, so the caller never sees the array the
                 // service sends back.
                 Params = "";
@@ -115,16 +114,14 @@ namespace KNmActvaBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object resultado;
-                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
+                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
                 Params = "";
                 return resultado;
             }
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object resultado;
-                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
+                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref DatosArr, ref OwnerData);
                 Params = "";
                 return resultado;
             }
@@ -510,8 +507,7 @@ namespace KNmActvaBD
             {
                 object[] prms = (object[])pDataIN;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.EjecutarSQL(prms, out prmsOUT, out pStError);
+                int resultado = com.EjecutarSQL(prms, out prmsOUT, out pStError);
                 pDataOUT = prmsOUT;
                 return resultado;
             }
@@ -526,8 +522,7 @@ namespace KNmActvaBD
                 // the catch block.
                 object[] prms = (object[])pDataIN;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.EjecutarSQL(prms, out prmsOUT, out pStError);
+                int resultado = com.EjecutarSQL(prms, out prmsOUT, out pStError);
                 pDataOUT = prmsOUT;
                 return resultado;
             }
@@ -551,8 +546,7 @@ namespace KNmActvaBD
             {
                 object[] prms = (object[])pDataIn;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.Procesar(prms, out prmsOUT, out pStError);
+                int resultado = com.Procesar(prms, out prmsOUT, out pStError);
                 pDataOut = prmsOUT;
                 return resultado;
             }
@@ -588,8 +582,7 @@ namespace KNmActvaBD
             {
                 object[] prms = (object[])pDataIn;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.Progreso(prms, out prmsOUT, out pStError);
+                int resultado = com.Progreso(prms, out prmsOUT, out pStError);
                 pDataOut = prmsOUT;
                 return resultado;
             }
@@ -602,8 +595,7 @@ namespace KNmActvaBD
                 InicializaServer();
                 object[] prms = (object[])pDataIn;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.Progreso(prms, out prmsOUT, out pStError);
+                int resultado = com.Progreso(prms, out prmsOUT, out pStError);
                 pDataOut = prmsOUT;
                 return resultado;
             }
@@ -612,8 +604,7 @@ namespace KNmActvaBD
                 InicializaServer();
                 object[] prms = (object[])pDataIn;
                 object[] prmsOUT;
-                int resultado;
-                resultado = com.Progreso(prms, out prmsOUT, out pStError);
+                int resultado = com.Progreso(prms, out prmsOUT, out pStError);
                 pDataOut = prmsOUT;
                 return resultado;
             }
