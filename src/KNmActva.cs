@@ -34,8 +34,8 @@ namespace KNmActvaBD
         /// Endpoint arguments kept so InicializaServer can rebuild the channel with the same
         /// values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         #endregion
 
         #region IAppServer Members
@@ -623,7 +623,7 @@ namespace KNmActvaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // This goes through the public ProgramLogin, so a connection failure during the
             // relogin returns 0 instead of throwing, and the caller's retry then runs on the new
             // channel.
@@ -642,8 +642,8 @@ namespace KNmActvaBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             ServiceWrapper<IKNmActvaWCF> miServiceWrapper = new ServiceWrapper<IKNmActvaWCF>(valueA, valueB);
             if (com != null)
                 ((IClientChannel)com).Abort();
